@@ -129,11 +129,7 @@ namespace ObmeVel
 				if (string.IsNullOrEmpty(message)) return Empty<LogModel>.Instance;
 
 				var (classAndMethodName, threadId) = ParseClassNameAndThreadId(logFileDetails.FileFormat, lineSplit);
-				var (originator, className)        = (string.Empty, classAndMethodName);
-				var (originator1,        className1) = ParseOriginator(logFileDetails.FileFormat, className);
-
-				originator = originator1;
-				className  = className1;
+				var (originator, className)        = ParseOriginator(logFileDetails.FileFormat, classAndMethodName);
 
 				var logModel = createLogModelFunc((logFileDetails.FileNameIndex, ParseTimeStamp(date, time, logFileDetails)));
 
